@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CreditsScreen : GameUIState
+{
+	public void BackToLobby()
+	{
+		GameMaker.Instance.QuitGame();
+	}
+}
