@@ -41,7 +41,7 @@ public class RemotePlayer : Photon.MonoBehaviour {
 	public List<string> DeckText = new List<string>();
 	public float LastSync {get; private set;}
 
-	object m_votingData = null;
+	object[] m_votingData = null;
 	int m_failSendCount = 0;
 
 	public PlayerScreen ScreenState
