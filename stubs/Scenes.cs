@@ -61,7 +61,6 @@ static class Scenes
 	{
 		QuitGame quit = Prefab<QuitGame>("QuitGame");
 		quit.KeepPlayingButton = Make<Button>("KeepPlayingButton", quit.transform);
-		Label("QuitText", quit.transform, "Quit this game?");
 		return quit;
 	}
 
@@ -106,7 +105,6 @@ static class Scenes
 		lobby.RoomCodeText = Label("RoomCode", lobby.transform);
 		lobby.PlayersText = Label("Players", lobby.transform);
 		lobby.HostPlaysPanel = Panel("HostPlaysQuestion", lobby.transform, false);
-		Label("HostPlaysText", lobby.HostPlaysPanel, "Will the host play too?");
 		game.DefaultStatePrefab = lobby;
 
 		QuestionScreen question = Prefab<QuestionScreen>("QuestionScreen");
@@ -130,9 +128,7 @@ static class Scenes
 		winner.ScoresText = Label("Scores", winner.transform);
 		winner.WinnerText = Label("Winner", winner.transform);
 		game.CreditsScreenPrefab = Prefab<CreditsScreen>("CreditsScreen");
-		Label("CreditsText", game.CreditsScreenPrefab.transform, "Thanks for playing!");
 		game.IAPPrefab = Prefab<IapMenu>("IapMenu");
-		Label("IapText", game.IAPPrefab.transform, "Get all the questions and answers with the full game");
 		game.QuitGamePrefab = QuitWindow();
 		Make<IAPToggle>("CardStoreButton", game.QuitGamePrefab.transform);
 		RemotePlayerPrefab();
@@ -153,7 +149,6 @@ static class Scenes
 
 		manager.SelfieWindowPrefab = Prefab<SelfieWindow>("SelfieWindow");
 		manager.ConnectingWindowPrefab = Prefab<ConnectingWindow>("ConnectingWindow");
-		Label("ConnectingText", manager.ConnectingWindowPrefab.transform, "Tap when everybody's in");
 		manager.WaitingWindowPrefab = Prefab<WaitingWindow>("WaitingWindow");
 		manager.WaitingWindowPrefab.Message = Label("Message", manager.WaitingWindowPrefab.transform);
 		manager.DeckPrefab = Prefab<GameUIState>("Deck");
