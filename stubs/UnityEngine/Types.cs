@@ -99,9 +99,8 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		Color[] m_pixels;
-		public Texture2D(int width, int height) { m_pixels = new Color[width * height]; }
-		public void SetPixels(Color[] colors) { m_pixels = colors; }
+		public Texture2D(int width, int height) { }
+		public void SetPixels(Color[] colors) { }
 		public void Apply() { }
 	}
 
