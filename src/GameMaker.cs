@@ -103,6 +103,8 @@ public class GameMaker : UIManager
 		m_roundCount = 0;
 		m_hostVotes = 0;
 		m_hostAnswer = -1;
+		m_hostScore = 0;
+		m_waitingForHostPlayingResponse = true;
 
 		foreach( RemotePlayer player in Players ) {
 			player.Deck.Clear();
@@ -215,11 +217,8 @@ public class GameMaker : UIManager
 
 			if ( player == null )
 			{
-				int idx = Random.Range(0, m_answers.Count);
-				answer = m_answers[idx];
+				answer = DrawAnswerCard();
 				m_hostAnswer = answer;
-				m_usedAnswers.Add(answer);
-				m_answers.RemoveAt(idx);
 			} else {
 				answer = player.Answer;
 			}

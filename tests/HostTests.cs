@@ -32,31 +32,47 @@ public class HostTests
 		foreach ( RemotePlayer p in m_players ) p.CmdSetAnswer(p.Deck[0]);
 	}
 
-	void PlayGame()
+	int HostAnswer()
+	{
+		foreach ( AnswerEntry e in (m_game.CurrentState as AnswerScreen).AnswerParent.GetComponentsInChildren<AnswerEntry>() )
+		{
+			int id = m_game.GetAnswerID(e.AnswerText.text);
+			if ( !m_players.Exists(p => p.Answer == id) ) return id;
+		}
+		return -1;
+	}
+
+	void PlayGame(bool hostWinsRoundOne = false)
 	{
 		m_players[0].CmdReadyToStartGame();
+		if ( m_players.Count > 2 )
+		{
+			Lobby lobby = (Lobby)m_game.DefaultInstance;
+			Play.Until(() => lobby.HostPlaysPanel.gameObject.activeInHierarchy);
+			lobby.HostPlaysResponse(true);
+		}
 		for ( int round = 0; round < 10; round++ )
 		{
 			Answer();
 			Assert.Equal(RemotePlayer.CardsInDeck, m_players[0].Deck.Count);
 			Play.Until(() => m_players[0].ScreenState == RemotePlayer.PlayerScreen.Vote);
 			Assert.Equal(m_players.Count + 1, (m_game.CurrentState as AnswerScreen).AnswerParent.childCount);
-			foreach ( RemotePlayer p in m_players ) p.CmdSetVote(m_players[0].Answer);
+			int vote = round == 0 && hostWinsRoundOne ? HostAnswer() : m_players[0].Answer;
+			foreach ( RemotePlayer p in m_players ) p.CmdSetVote(vote);
 		}
 		Play.Until(() => m_game.CurrentState is WinnerScreen);
 		m_winner = (WinnerScreen)m_game.CurrentState;
 		Play.Until(() => m_game.CurrentState is CreditsScreen);
 	}
 
-	void NewGame()
+	void NewGame(params string[] names)
 	{
 		((CreditsScreen)m_game.CurrentState).BackToLobby();
 		Play.Until(() => m_game.CurrentState is Lobby);
 		Play.Frames(2);
 		Assert.False(m_game.GameInProgress);
 		m_players.Clear();
-		Join("cy");
-		Join("di");
+		foreach ( string name in names ) Join(name);
 	}
 
 	void EveryoneLeaves()
@@ -79,15 +95,15 @@ public class HostTests
 		Join("bob");
 		Play.Frames(1);
 		Assert.Equal("ANN, BOB", lobby.PlayersText.text);
-		PlayGame();
+		PlayGame(true);
 		Assert.Equal("ANN wins!", m_winner.WinnerText.text);
-		Assert.Equal(9 * 700 + 1400, ann.Score);
-		Assert.Equal(0, m_players[1].Score);
+		Assert.Equal("Lou Cipher 200, ANN " + (8 * 700 + 1400) + ", BOB 0", m_winner.ScoresText.text);
 
-		NewGame();
+		NewGame("cy", "di", "ed", "flo");
 		Assert.NotEqual(code, lobby.RoomCodeText.text);
 		Assert.True(ann == null);
 		PlayGame();
+		Assert.StartsWith("Lou Cipher 0, CY ", m_winner.ScoresText.text);
 		Play.Until(() => m_game.CurrentState is IapMenu);
 		((IapMenu)m_game.CurrentState).BuyFullGame();
 		Play.Frames(1);
@@ -97,7 +113,7 @@ public class HostTests
 		Assert.IsType<CreditsScreen>(m_game.CurrentState);
 		for ( int game = 0; game < 2 && !m_paidQuestionAsked; game++ )
 		{
-			NewGame();
+			NewGame("cy", "di");
 			PlayGame();
 		}
 		Assert.True(m_paidQuestionAsked);
