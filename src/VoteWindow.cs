@@ -39,7 +39,7 @@ public class VoteWindow : GameUIState
 		{
 			try
 			{
-				GameObject go = AnswerParent.transform.GetChild(i).gameObject;
+				GameObject go = AnswerParent.transform.GetChild(0).gameObject;
 				// Detached before Destroy because Destroy only takes effect at the end of the
 				// frame, so the old entries would still count as children.
 				go.transform.SetParent(null);

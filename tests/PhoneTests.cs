@@ -78,6 +78,18 @@ public class PhoneTests
 	}
 
 	[Fact]
+	public void VoteDataSentAgainReplacesTheCards()
+	{
+		Play.Load("ClientMain");
+		VoteWindow window = (VoteWindow)PlayerManager.Instance.Push(PlayerManager.Instance.VoteWindowPrefab);
+		window.SetQuestion("Why?");
+		window.FillCards(new[] { 1, 2, 3, 4 }, new[] { "a", "b", "c", "d" });
+		window.FillCards(new[] { 5, 6, 7, 8 }, new[] { "e", "f", "g", "h" });
+		Play.Frames(1);
+		Assert.Equal(new[] { 5, 6, 7, 8 }, Array.ConvertAll(window.AnswerParent.GetComponentsInChildren<ClientVoteEntry>(), e => e.AnswerID));
+	}
+
+	[Fact]
 	public void APhoneJoinsAnswersAndVotesWithTheHost()
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
