@@ -35,7 +35,7 @@ public class AnswerScreen : GameUIState
 		{
 			BigAnswerText.text = "Nobody got a vote";
 		} else {
-			BigAnswerText.text = (player == null ? "Lou Cipher" : player.Name) + " wins the round";
+			BigAnswerText.text = ((object)player == null ? "Lou Cipher" : player.Name) + " wins the round";
 		}
 	}
 }

@@ -215,7 +215,7 @@ public class GameMaker : UIManager
 		foreach ( RemotePlayer player in randomOrder.Values ) {
 			int answer = 0;
 
-			if ( player == null )
+			if ( (object)player == null )
 			{
 				answer = DrawAnswerCard();
 				m_hostAnswer = answer;
@@ -288,17 +288,17 @@ public class GameMaker : UIManager
 		foreach ( RemotePlayer player in randomOrder.Values ) {
 			int score = 0;
 
-			if ( player == null )
+			if ( (object)player == null )
 			{
 				score = VotesForID(m_hostAnswer);
 			} else {
 				score = VotesForID(player.Answer);
 			}
 			bool goFast = totalVotesShown == PlayerCount;
-			bool ownerVotedForSelf = player == null ? false : player.Answer == player.Vote;
-			yield return StartCoroutine(answers[voteIndex].SetNameAndVotes(player == null ? "Lou Cipher" : player.Name, score, goFast, ownerVotedForSelf));
+			bool ownerVotedForSelf = (object)player == null ? false : player.Answer == player.Vote;
+			yield return StartCoroutine(answers[voteIndex].SetNameAndVotes((object)player == null ? "Lou Cipher" : player.Name, score, goFast, ownerVotedForSelf));
 			totalVotesShown += score;
-			if ( player != null )
+			if ( (object)player != null )
 			{
 				player.Score += score * 100 * roundMultiplier;
 			} else {

@@ -23,6 +23,7 @@ public class RemotePlayer : Photon.MonoBehaviour {
 		public int CurrentScreen;
 		public List<int> Deck = new List<int>();
 		public List<string> DeckText = new List<string>();
+		public object[] VotingData;
 	}
 
 	protected static Dictionary<Guid, DataPacket> s_playerData = new Dictionary<Guid, DataPacket>();
@@ -145,6 +146,10 @@ public class RemotePlayer : Photon.MonoBehaviour {
 		ScreenState = PlayerScreen.Vote;
 		object[] votingData = new object[]{question, answerIDs, answerText};
 		m_votingData = votingData;
+		if ( s_playerData.ContainsKey(ID) )
+		{
+			s_playerData[ID].VotingData = votingData;
+		}
 		photonView.RPC("ClientVoteForAnswers", PhotonTargets.Others, votingData);
 		m_failSendCount = 0;
 		} catch ( System.Exception e) {
@@ -257,8 +262,10 @@ public class RemotePlayer : Photon.MonoBehaviour {
 			Deck.AddRange(s_playerData[ID].Deck);
 			DeckText.AddRange(s_playerData[ID].DeckText);
 			m_screenState = s_playerData[ID].CurrentScreen;
+			m_votingData = s_playerData[ID].VotingData;
 			if ( ScreenState == PlayerScreen.Vote )
 			{
+				Vote = -1;
 				ServerResendVoteData();
 			}
 		} else {

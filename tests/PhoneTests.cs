@@ -117,7 +117,10 @@ public class PhoneTests
 		host.WaitFor("^Answer: " + Regex.Escape(card) + "$");
 		phone.WaitFor("^VoteAnswer: ");
 		phone.WaitFor("^VoteAnswer: ");
-		phone.Type("RemotePlayer.CmdResendVoteData");
+		phone.Type("PlayerManager.Reset", "JoinGameWindow.JoinGame");
+		phone.Type(Letters(code));
+		phone.Type("JoinGameWindow.JoinGame");
+		host.WaitFor("^SERVER: Restoring player ANN$");
 		phone.WaitFor("^VoteAnswer: ");
 		phone.Type("ClientVoteEntry[0].Clicked");
 		host.WaitFor("^Votes: 1 votes$");
