@@ -446,7 +446,7 @@ public class GameMaker : UIManager
 
 	void PlayAnswer(int answer)
 	{
-		AnswerSpeaker.clip = GetQuestionAudio();
+		AnswerSpeaker.clip = GetAnswerAudio(answer);
 		AnswerSpeaker.Play();
 	}
 
@@ -458,12 +458,12 @@ public class GameMaker : UIManager
 		return QuestionAudio[CurrentQuestion];
 	}
 
-	public AudioClip GetAnswerAudio()
+	public AudioClip GetAnswerAudio(int answer)
 	{
-		if ( CurrentQuestion >= AnswerAudio.Length ) {
+		if ( answer >= AnswerAudio.Length ) {
 			return null;
 		}
-		return AnswerAudio[CurrentQuestion];
+		return AnswerAudio[answer];
 	}
 
 	public int DrawAnswerCard()
