@@ -72,7 +72,7 @@ public class VoteWindow : GameUIState
 			{
 				// Each entry is built in its own try, so one bad index logs an error without
 				// stopping the rest.
-				ClientVoteEntry entry = GameObject.Instantiate(AnswerEntryPrefab) as ClientVoteEntry;
+				ClientVoteEntry entry = GameObject.Instantiate(AnswerEntryPrefab);
 				entry.SetData(answerText[i], answerIDs[i]);
 				// Scale and position are reset after parenting so entries keep the prefab's size
 				// in the layout.
