@@ -35,18 +35,12 @@ public class SelfieWindow : GameUIState
 
 		yield return new WaitForEndOfFrame();
 
-		bool success = false;
-
-		do
-		{
-			// The snapshot is sized from the camera, so it needs the camera running with real
-			// dimensions.
-			Texture2D snap = new Texture2D(m_cam.width, m_cam.height);
-			snap.SetPixels(m_cam.GetPixels());
-			snap.Apply();
-			PlayerManager.Instance.PlayerPic = snap;
-			success = true;
-		}while(!success);
+		// The snapshot is sized from the camera, so it needs the camera running with real
+		// dimensions.
+		Texture2D snap = new Texture2D(m_cam.width, m_cam.height);
+		snap.SetPixels(m_cam.GetPixels());
+		snap.Apply();
+		PlayerManager.Instance.PlayerPic = snap;
 
 		this.ReviewPic();
 	}
